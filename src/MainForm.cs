@@ -83,7 +83,8 @@ namespace CrmDiagTool2011
             Cursor = Cursors.Default;
             if (errors.Count > 0)
             {
-                string messages = string.Join(Environment.NewLine, errors.Select(ex => ex.Message).ToArray());
+                string messages = "These sections stopped with an error; the report keeps what was written before it:" +
+                    Environment.NewLine + string.Join(Environment.NewLine, errors.Select(ex => ex.Message).ToArray());
                 MessageBox.Show(this, messages, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
