@@ -97,6 +97,8 @@ def version():
 
 
 class Session(socketserver.BaseRequestHandler):
+    version = b""  # set once the data is loaded, before the first connection
+
     def handle(self):
         self.database = None
         self.packet_id = 0
@@ -151,7 +153,7 @@ class Session(socketserver.BaseRequestHandler):
             self.request.sendall(header + chunk)
 
     def prelogin(self):
-        options = [(0x00, version()), (0x01, b"\x02"), (0x02, b"\x00"), (0x04, b"\x00")]
+        options = [(0x00, self.version), (0x01, b"\x02"), (0x02, b"\x00"), (0x04, b"\x00")]
         offset = len(options) * 5 + 1
         head, data = b"", b""
         for token, value in options:
@@ -178,7 +180,7 @@ class Session(socketserver.BaseRequestHandler):
             self.send(error(4060, 11, 'Cannot open database "%s" requested by the login. The login failed.' % database))
             return False
         self.database = DATABASES[database.lower()]
-        ack = b"\x01" + bytes([0x74, 0x00, 0x00, 0x04]) + b_varchar("SQL Server stand-in") + version()[:4]
+        ack = b"\x01" + bytes([0x74, 0x00, 0x00, 0x04]) + b_varchar("SQL Server stand-in") + self.version[:4]
         self.send(b"\xAD" + struct.pack("<H", len(ack)) + ack + done(0x00, 0, 0))
         return True
 
@@ -208,6 +210,7 @@ class Server(socketserver.ThreadingTCPServer):
 
 if __name__ == "__main__":
     load(sys.argv[2] if len(sys.argv) > 2 else os.path.join(os.path.dirname(os.path.abspath(__file__)), "data"))
+    Session.version = version()
     with Server(("127.0.0.1", int(sys.argv[1])), Session) as server:
         print("listening on 127.0.0.1:%d" % server.server_address[1], flush=True)
         server.serve_forever()
