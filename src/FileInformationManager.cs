@@ -554,7 +554,7 @@ namespace CrmDiagTool2011
                         tr.Cells.Add(tc2);
                         this.table.Rows.Add(tr);
                     }
-                    this.WriteSimpleLine("&nbsp;", false);
+                    this.WriteSimpleLine(string.Empty, false);
                 }
             }
         }
@@ -641,13 +641,16 @@ namespace CrmDiagTool2011
                 if (GenerateTextFile)
                 {
                     // The text label is padded with dots to line up with the 50-column name width.
-                    // The HTML label needs no padding.
-                    WritePair("[>ROOT Directory currently scanned...............]", directoryInfo.FullName);
+                    // The HTML label needs no padding. Each label goes to its own output only.
+                    this.sb.AppendLine("[>ROOT Directory currently scanned...............]: " + directoryInfo.FullName);
                 }
 
                 if (GenerateHtmlFile)
                 {
-                    WritePair(">ROOT Directory currently scanned", directoryInfo.FullName);
+                    HtmlTableRow tr = new HtmlTableRow();
+                    tr.Cells.Add(new HtmlTableCell { InnerHtml = HttpUtility.HtmlEncode(">ROOT Directory currently scanned") });
+                    tr.Cells.Add(new HtmlTableCell { InnerHtml = HttpUtility.HtmlEncode(directoryInfo.FullName) });
+                    this.table.Rows.Add(tr);
                 }
             }
 
@@ -681,10 +684,14 @@ namespace CrmDiagTool2011
 
                     if (writeContent)
                     {
-                        // The HTML report never includes file contents, only a placeholder row.
+                        // The HTML report never includes file contents, only a placeholder row, which
+                        // the text report does not get.
                         if (GenerateHtmlFile)
                         {
-                            WritePair("Content of files not displayed in HTML report", "");
+                            HtmlTableRow tr = new HtmlTableRow();
+                            tr.Cells.Add(new HtmlTableCell { InnerHtml = HttpUtility.HtmlEncode("Content of files not displayed in HTML report") });
+                            tr.Cells.Add(new HtmlTableCell());
+                            this.table.Rows.Add(tr);
                         }
 
                         //StandardRead failed due to platform tracing
@@ -962,9 +969,13 @@ namespace CrmDiagTool2011
             {
                 foreach (DictionaryEntry de in Environment.GetEnvironmentVariables())
                 {
-                    // Semicolon-separated values such as PATH are split with a tag string.
-                    // WritePair encodes its value for HTML and pads it for text.
-                    WritePair(de.Key.ToString(), de.Value.ToString().Replace(";", "<br/>"));
+                    // WritePair encodes its value for HTML and pads it for text. In HTML only,
+                    // semicolon-separated values such as PATH then get a line break per part.
+                    WritePair(de.Key.ToString(), de.Value.ToString());
+                    if (GenerateHtmlFile)
+                    {
+                        this.table.Rows[this.table.Rows.Count - 1].Cells[1].InnerHtml = string.Join("<br/>", de.Value.ToString().Split(';').Select(part => HttpUtility.HtmlEncode(part)));
+                    }
                 }
             }
             catch (Exception ex)
@@ -1102,8 +1113,8 @@ namespace CrmDiagTool2011
 
         /// <summary>
         /// Rows are expected to be ordered by assembly, then plugin name, then entity code. Each of
-        /// these is written only when it differs from the previous row, which forms a tree indented
-        /// by 10, 20, 30 and 40 pixels in HTML.
+        /// these is written only when it differs from the previous row or its parent is new, which
+        /// forms a tree indented by 10, 20, 30 and 40 pixels in HTML.
         /// </summary>
         private void WriteDataTable(DataTable dataTable, string p, int p_2)
         {
@@ -1118,6 +1129,8 @@ namespace CrmDiagTool2011
                 if (row["assemblyname"].ToString() != assemblyname)
                 {
                     assemblyname = row["assemblyname"].ToString();
+                    name = string.Empty;
+                    primaryobjecttypecode = string.Empty;
 
                     WritePair("Assembly", assemblyname);
                     WritePair("sourcetype", row["sourcetypename"].ToString(), 10);
@@ -1128,6 +1141,7 @@ namespace CrmDiagTool2011
                 if (row["name"].ToString() != name)
                 {
                     name = row["name"].ToString();
+                    primaryobjecttypecode = string.Empty;
                     WritePair("Name", name, 10);
                 }
 

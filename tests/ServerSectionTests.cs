@@ -142,13 +142,15 @@ namespace CrmDiagTool2011.Tests
         }
 
         [Fact]
-        public void EnvironmentVariables_AreListedWithSemicolonsSplit()
+        public void EnvironmentVariables_AreListed_WithSemicolonsSplitInHtml()
         {
             Environment.SetEnvironmentVariable("CRMDIAG_TEST_LIST", "first;second");
             string text = TestEnvironment.Text(report => report.WriteServerEnvironmentVariables());
+            string html = TestEnvironment.Html(report => report.WriteServerEnvironmentVariables());
             Environment.SetEnvironmentVariable("CRMDIAG_TEST_LIST", null);
 
-            Assert.Contains("CRMDIAG_TEST_LIST:" + new string(' ', 33) + "first<br/>second", text);
+            Assert.Contains("CRMDIAG_TEST_LIST:" + new string(' ', 33) + "first;second", text);
+            Assert.Contains("<td>CRMDIAG_TEST_LIST</td><td>first<br/>second</td>", html);
         }
 
         [Fact]
