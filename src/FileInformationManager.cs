@@ -116,8 +116,8 @@ namespace CrmDiagTool2011
         {
             // The comparison is case-sensitive. A web install path without "CRMWeb" counts as a
             // separate site location, so its files are listed separately.
-            int isAVirtualCRMWeb = RegistryHelper.MSCRMWebSiteInstallDir.IndexOf("CRMWeb");
-            if (isAVirtualCRMWeb == -1)
+            int crmWebIndex = RegistryHelper.MSCRMWebSiteInstallDir.IndexOf("CRMWeb");
+            if (crmWebIndex == -1)
             {
                 return true;
             }
@@ -240,7 +240,7 @@ namespace CrmDiagTool2011
         //=======================================================================
         private void WriteFileHeader()
         {
-            string s = "Microsoft Dynamics CRM 2011 Diagnostic File";
+            string title = "Microsoft Dynamics CRM 2011 Diagnostic File";
             //Write it page with center align
             if (GenerateTextFile)
             {
@@ -250,12 +250,12 @@ namespace CrmDiagTool2011
                 // so PadLeft(61) adds 18 spaces. Text longer than 80 characters gives a total
                 // width shorter than the string, and PadLeft then returns it unchanged, flush
                 // left.
-                int pad = (80 - s.Length) / 2;
-                this.sb.AppendLine(s.PadLeft(pad + s.Length, ' '));
+                int pad = (80 - title.Length) / 2;
+                this.sb.AppendLine(title.PadLeft(pad + title.Length, ' '));
                 this.sb.AppendLine();
-                string s1 = "Generated on " + DateTime.Now.ToLongDateString();
-                pad = (80 - s1.Length) / 2;
-                this.sb.AppendLine(s1.PadLeft(pad + s1.Length, ' '));
+                string generatedOn = "Generated on " + DateTime.Now.ToLongDateString();
+                pad = (80 - generatedOn.Length) / 2;
+                this.sb.AppendLine(generatedOn.PadLeft(pad + generatedOn.Length, ' '));
                 this.sb.AppendLine();
                 this.sb.AppendLine();
                 this.sb.AppendLine(string.Empty.PadLeft(80, '='));
@@ -267,7 +267,7 @@ namespace CrmDiagTool2011
                 tc.ColSpan = 2;
                 //apply the css file
                 tc.Attributes["class"] = "fileHeader";
-                tc.InnerHtml = HttpUtility.HtmlEncode(s);
+                tc.InnerHtml = HttpUtility.HtmlEncode(title);
                 HtmlTableRow tr = new HtmlTableRow();
                 tr.Cells.Add(tc);
                 this.table.Rows.Add(tr);
@@ -356,19 +356,19 @@ namespace CrmDiagTool2011
                     // on one line.
                     if (text.ToString().Length > 200)
                     {
-                        string str = text.ToString();
-                        string str2 = string.Empty;
+                        string rest = text.ToString();
+                        string piece = string.Empty;
                         // The text is cut into 200-character pieces joined with <br/>, and each
                         // piece is encoded on its own. For example, 450 characters become 200 +
                         // 200 + 50. At 400 characters the loop runs twice and leaves an empty
                         // remainder.
-                        while (str.Length >= 200)
+                        while (rest.Length >= 200)
                         {
-                            str2 = str.Substring(0, 200);
-                            str = str.Remove(0, 200);
-                            tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(str2) + "<br/>");
+                            piece = rest.Substring(0, 200);
+                            rest = rest.Remove(0, 200);
+                            tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(piece) + "<br/>");
                         }
-                        tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(str));
+                        tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(rest));
                     }
                     else
                     {
@@ -536,18 +536,18 @@ namespace CrmDiagTool2011
             }
             if (GenerateHtmlFile)
             {
-                foreach (string str in dc.Keys)
+                foreach (string key in dc.Keys)
                 {
                     // In HTML, each key becomes a header, and each array element gets its own row
                     // with an empty name cell.
-                    this.WriteHeader(str);
-                    foreach (string str2 in dc[str])
+                    this.WriteHeader(key);
+                    foreach (string element in dc[key])
                     {
                         HtmlTableCell tc1 = new HtmlTableCell();
                         tc1.InnerHtml = "&nbsp;";
 
                         HtmlTableCell tc2 = new HtmlTableCell();
-                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { str2 }));
+                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { element }));
 
                         HtmlTableRow tr = new HtmlTableRow();
                         tr.Cells.Add(tc1);
@@ -990,9 +990,9 @@ namespace CrmDiagTool2011
             WriteCategoryHeader("TCP/IP Parameters Registry Keys");
             try
             {
-                using (Microsoft.Win32.RegistryKey regKeyHF = Registry.LocalMachine.OpenSubKey(Utilities.TCPIPParametersKey))
+                using (Microsoft.Win32.RegistryKey regKeyTCPIP = Registry.LocalMachine.OpenSubKey(Utilities.TCPIPParametersKey))
                 {
-                    WriteRegistryKey(regKeyHF);
+                    WriteRegistryKey(regKeyTCPIP);
                 }
             }
             catch (Exception ex)
@@ -1116,7 +1116,7 @@ namespace CrmDiagTool2011
         /// these is written only when it differs from the previous row or its parent is new, which
         /// forms a tree indented by 10, 20, 30 and 40 pixels in HTML.
         /// </summary>
-        private void WriteDataTable(DataTable dataTable, string p, int p_2)
+        private void WriteDataTable(DataTable dataTable, string strDisplay, int iPaddingOption)
         {
             string assemblyname = string.Empty;
             string name = string.Empty;
@@ -1309,12 +1309,12 @@ namespace CrmDiagTool2011
                     // Convert.ToInt32 throws on a non-numeric digit count, which ends this
                     // organization and every one after it.
                     string organizationTracking = new string('0', Convert.ToInt32(dc["TrackingTokenIdDigits"]));
-                    string misc = new string('0', dc["MaximumTrackingNumber"].Length - 1);
+                    string messageCounter = new string('0', dc["MaximumTrackingNumber"].Length - 1);
                     // Preview = prefix without trailing semicolons + user-number zeros + "1" +
                     // counter zeros + "1". With prefix "CRM:;", 4 digits and "9999", the result is
                     // "CRM:000010001". An empty maximum number would make the zero count -1, which
                     // throws.
-                    WritePair("Tracking token preview", dc["TrackingPrefix"].TrimEnd(';') + organizationTracking + "1" + misc + "1");
+                    WritePair("Tracking token preview", dc["TrackingPrefix"].TrimEnd(';') + organizationTracking + "1" + messageCounter + "1");
                     WriteSimpleLine("Set tracking options for e-mails between CRM users", false);
                     WritePair("Track e-mails sent between CRM users as two activities", ToYesNo(dc["IgnoreInternalEmail"]));
                     WriteSimpleLine("Set E-mail form options", false);
@@ -1417,12 +1417,12 @@ namespace CrmDiagTool2011
                 // Each row is labelled with the metabase path and the property name in brackets,
                 // so the report shows where each value came from.
                 WritePair(RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + " [" + Utilities.IISPROP_NTAuthenticationProviders + "]", IISHelper.CrmWebSiteNTAutenticationProviders);
-                string path = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_RootMetabasePath;
-                WritePair(path + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteRootAuthflagsTEXT);
-                string path2 = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_ImgsVDirMetabasePath;
-                WritePair(path2 + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteImgsFolderAuthFlagsTEXT);
-                string path3 = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_StaticVDirMetabasePath;
-                WritePair(path3 + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteStaticFolderAuthFlagsTEXT);
+                string rootPath = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_RootMetabasePath;
+                WritePair(rootPath + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteRootAuthflagsTEXT);
+                string imgsFolderPath = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_ImgsVDirMetabasePath;
+                WritePair(imgsFolderPath + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteImgsFolderAuthFlagsTEXT);
+                string staticFolderPath = RegistryHelper.MSCRMWebSiteMetabasePath_ADSIFormat + Utilities.IISPATH_StaticVDirMetabasePath;
+                WritePair(staticFolderPath + " [" + Utilities.IISPROP_AuthFlags + "]", IISHelper.CrmWebSiteStaticFolderAuthFlagsTEXT);
             }
             catch (Exception ex)
             {
