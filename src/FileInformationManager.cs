@@ -64,9 +64,7 @@ namespace CrmDiagTool2011
             {
                 // sb exists only when text output was enabled in the constructor. Callers must ask
                 // only for a format that was switched on.
-                string str = sb.ToString();
-                byte[] info = new UTF8Encoding(true).GetBytes(str);
-                return info;
+                return new UTF8Encoding(true).GetBytes(sb.ToString());
             }
             else
             {
@@ -137,8 +135,7 @@ namespace CrmDiagTool2011
         /// </summary>
         private string ToIsvClientList(string value)
         {
-            string str = value;
-            switch (str)
+            switch (value)
             {
                 case "0":
                     return "Last Name, First Name";
@@ -167,8 +164,7 @@ namespace CrmDiagTool2011
         /// </summary>
         private string ToCurrDisplay(string value)
         {
-            string str = value;
-            switch (str)
+            switch (value)
             {
                 case "0":
                     return "Currency Symbol";
@@ -346,7 +342,7 @@ namespace CrmDiagTool2011
                 tc.ColSpan = 2;
                 // Empty or null text still produces a row, holding a non-breaking space so the
                 // blank line keeps its height in the table.
-                if (((text == null) || string.IsNullOrEmpty(text.ToString())))
+                if (string.IsNullOrEmpty(text))
                 {
                     tc.InnerHtml = "&nbsp;";
                 }
@@ -354,9 +350,9 @@ namespace CrmDiagTool2011
                 {
                     // Only text longer than 200 characters is split. Exactly 200 characters stays
                     // on one line.
-                    if (text.ToString().Length > 200)
+                    if (text.Length > 200)
                     {
-                        string rest = text.ToString();
+                        string rest = text;
                         string piece = string.Empty;
                         // The text is cut into 200-character pieces joined with <br/>, and each
                         // piece is encoded on its own. For example, 450 characters become 200 +
@@ -366,13 +362,13 @@ namespace CrmDiagTool2011
                         {
                             piece = rest.Substring(0, 200);
                             rest = rest.Remove(0, 200);
-                            tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(piece) + "<br/>");
+                            tc.InnerHtml = tc.InnerHtml + HttpUtility.HtmlEncode(piece) + "<br/>";
                         }
-                        tc.InnerHtml = (tc.InnerHtml + HttpUtility.HtmlEncode(rest));
+                        tc.InnerHtml = tc.InnerHtml + HttpUtility.HtmlEncode(rest);
                     }
                     else
                     {
-                        tc.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { text }));
+                        tc.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", text));
                     }
                 }
                 // This runs after encoding. HtmlEncode leaves CR and LF as they are, so each CRLF
@@ -396,18 +392,17 @@ namespace CrmDiagTool2011
                 //align Right
                 int pad = Math.Max(50 - name.Length, 1);
                 string padding = new string(' ', pad);
-                string str = string.Format(CultureInfo.InvariantCulture, "{0}:{1}{2}",
-                                           new object[] { name, padding, value });
+                string str = string.Format(CultureInfo.InvariantCulture, "{0}:{1}{2}", name, padding, value);
                 this.sb.AppendLine(str);
             }
 
             if (GenerateHtmlFile)
             {
                 HtmlTableCell tc1 = new HtmlTableCell();
-                tc1.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { name }));
+                tc1.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", name));
 
                 HtmlTableCell tc2 = new HtmlTableCell();
-                tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { value }));
+                tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", value));
 
                 HtmlTableRow tr = new HtmlTableRow();
                 tr.Cells.Add(tc1);
@@ -424,8 +419,7 @@ namespace CrmDiagTool2011
                 //align Right
                 int pad = Math.Max(50 - name.Length, 1);
                 string padding = new string(' ', pad);
-                string str = string.Format(CultureInfo.InvariantCulture, "{0}:{1}{2}",
-                                           new object[] { name, padding, value });
+                string str = string.Format(CultureInfo.InvariantCulture, "{0}:{1}{2}", name, padding, value);
                 this.sb.AppendLine(str);
             }
 
@@ -437,7 +431,7 @@ namespace CrmDiagTool2011
                 tc1.Style["padding-left"] = htmlPadding + "px";
 
                 HtmlTableCell tc2 = new HtmlTableCell();
-                tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { value }));
+                tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", value));
 
                 HtmlTableRow tr = new HtmlTableRow();
                 tr.Cells.Add(tc1);
@@ -470,7 +464,7 @@ namespace CrmDiagTool2011
                     tc1.InnerHtml = HttpUtility.HtmlEncode(kvp.Key);
 
                     HtmlTableCell tc2 = new HtmlTableCell();
-                    tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { kvp.Value }));
+                    tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", kvp.Value));
 
                     HtmlTableRow tr = new HtmlTableRow();
                     tr.Cells.Add(tc1);
@@ -497,7 +491,7 @@ namespace CrmDiagTool2011
                         tc1.InnerHtml = HttpUtility.HtmlEncode(item.Key);
 
                         HtmlTableCell tc2 = new HtmlTableCell();
-                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { item.Value }));
+                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", item.Value));
 
                         HtmlTableRow tr = new HtmlTableRow();
                         tr.Cells.Add(tc1);
@@ -547,7 +541,7 @@ namespace CrmDiagTool2011
                         tc1.InnerHtml = "&nbsp;";
 
                         HtmlTableCell tc2 = new HtmlTableCell();
-                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", new object[] { element }));
+                        tc2.InnerHtml = HttpUtility.HtmlEncode(string.Format(CultureInfo.InvariantCulture, "{0}", element));
 
                         HtmlTableRow tr = new HtmlTableRow();
                         tr.Cells.Add(tc1);
@@ -583,7 +577,7 @@ namespace CrmDiagTool2011
                 // Add does not collide.
                 string s =
                         string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}[{1}]",
-                        new object[] { regKey.ToString(), keyName });
+                        regKey.ToString(), keyName);
                 keysList.Add(s, regKey.GetValue(keyName).ToString());
             }
 
@@ -672,11 +666,11 @@ namespace CrmDiagTool2011
                         string value =
                            string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                "Version:{0} Length:{1} Modified:{2} Patched:{3} Language:{4}",
-                                   new object[] { versionInfo.FileVersion,
-                                fileInfo.Length,
-                                fileInfo.LastWriteTime,
-                                versionInfo.IsPatched,
-                                versionInfo.Language });
+                               versionInfo.FileVersion,
+                               fileInfo.Length,
+                               fileInfo.LastWriteTime,
+                               versionInfo.IsPatched,
+                               versionInfo.Language);
 
                         this.WritePair(path, value);
                     }
