@@ -575,10 +575,10 @@ namespace CrmDiagTool2011
                 // Each value is labelled with the full key path plus the value name, for example
                 // "HKEY_LOCAL_MACHINE\...\Key[Name]". Value names are unique within one key, so
                 // Add does not collide.
-                string s =
+                string valueLabel =
                         string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}[{1}]",
                         regKey.ToString(), keyName);
-                keysList.Add(s, regKey.GetValue(keyName).ToString());
+                keysList.Add(valueLabel, regKey.GetValue(keyName).ToString());
             }
 
             //display keys sorted
